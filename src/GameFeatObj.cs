@@ -16,7 +16,7 @@ public class GameFeatObj : MonoBehaviour
     private AndroidJavaObject activity; 
     private bool IconAdFlg;
 
-    public GameFeatObj()
+    public virtual void Awake()
     {
         yoko = Screen.width / 5;
         tate = Screen.height / 9;
