@@ -4,14 +4,9 @@ using UnityEngine;
 [Serializable]
 public class changeText : MonoBehaviour
 {
-	public changeText() : base()
-	{        
-	}
-
 	public virtual void Awake()
 	{
-		UnityEngine.TextMesh component = (UnityEngine.TextMesh)this.GetComponent(typeof(UnityEngine.TextMesh));
-		component.text = this.transform.parent.name;
+		GetComponent<TextMesh>().text = transform.parent.name;
 	}
 
 	public virtual void Start()
@@ -19,10 +14,6 @@ public class changeText : MonoBehaviour
 	}
 
 	public virtual void Update()
-	{
-	}
-
-	public virtual void Main()
 	{
 	}
 }
