@@ -1,11 +1,9 @@
 using System;
 using UnityEngine;
-using UnityScript.Lang;
 
 [Serializable]
 public class GameFeatObj : MonoBehaviour
 {
-    [NonSerialized]
     public static bool initFlg = false;
 
     private int yoko;
@@ -29,11 +27,11 @@ public class GameFeatObj : MonoBehaviour
         {
             initFlg = true;
             init_GF();
-		    UnityEngine.Object.DontDestroyOnLoad(gameObject);
+		    DontDestroyOnLoad(gameObject);
         }
         else
         {
-            UnityEngine.Object.Destroy(gameObject);
+            Destroy(gameObject);
         }
 	}
     
@@ -72,9 +70,5 @@ public class GameFeatObj : MonoBehaviour
     public virtual void visibleIconAd()
     {
         plugin.CallStatic("visibleIconAd", new object[]{ activity });
-    }
-
-    public virtual void Main()
-    {
     }
 }

@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace UnityScript.Lang {}
-
 namespace UnityEngine
 {
 	public enum KeyCode { Escape }
