@@ -45,7 +45,6 @@ public class CameraRelativeControl : MonoBehaviour
 	public virtual void init()
 	{
 		touchPos = new Vector3(999, 999, 999);
-		thisTrs = GetComponent<Transform>();
 		GUIcamera = GameObject.Find("GUICamera").camera;
 		thisTrs = transform;
 		bt_other = GameObject.Find("Bt_other");
@@ -118,12 +117,10 @@ public class CameraRelativeControl : MonoBehaviour
 	{
 		thisTrs.LookAt(m_dir);
 		Quaternion	tempRot1 = thisTrs.localRotation;
-		float		tempXRot = 0;
-		tempRot1.x = tempXRot;
+		tempRot1.x = 0;
 		thisTrs.localRotation = tempRot1;
 		Quaternion	tempRot2 = thisTrs.localRotation;
-		float		tempZRot = 0;
-		tempRot2.z = tempZRot;
+		tempRot2.z = 0;
 		thisTrs.localRotation = tempRot2;
 		if (animation.IsPlaying("atk")){
 			animation.Stop();
@@ -226,8 +223,8 @@ public class CameraRelativeControl : MonoBehaviour
 	{
 		//広告かAidを出す
 		yield return new WaitForSeconds(0.7f);
-		byte aidRnd = (System.Byte)Random.Range(1, 4);
-		if (m_stg > 15) aidRnd = (System.Byte)Random.Range(1, 3);
+		byte aidRnd = (byte)Random.Range(1, 4);
+		if (m_stg > 15) aidRnd = (byte)Random.Range(1, 3);
 		if (aidRnd == 1) Aid.showDialog();
 	}
 		
@@ -255,8 +252,7 @@ public class CameraRelativeControl : MonoBehaviour
 
 	public virtual void attackHit(bool m_R)
 	{
-		bool m_RUE = true;
-		if (m_R == m_RUE) {
+		if (m_R) {
 			if (enemysR[targetNoR] != null){
 				outParticle(enemysR[targetNoR].transform.position);
 				Destroy(enemysR[targetNoR]);
